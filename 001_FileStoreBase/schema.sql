@@ -15,10 +15,11 @@ CREATE TABLE IF NOT EXISTS filestore.file (
   content LONGBLOB NOT NULL
 );
 
--- An outside system may call the service when its code is here.
+-- An outside system may call the service when its code is here and its calls carry its password.
 CREATE TABLE IF NOT EXISTS filestore.externalsystem (
   code VARCHAR(100) PRIMARY KEY
 );
+ALTER TABLE filestore.externalsystem ADD COLUMN IF NOT EXISTS password VARCHAR(100);
 
 CREATE OR REPLACE PROCEDURE FILE_PKG.GetEntity(IN EntityId INT)
   SELECT entity_id, lastmodifiedat, filename, contenttype, contentlength FROM filestore.file WHERE entity_id = EntityId;
@@ -60,7 +61,7 @@ END//
 DELIMITER ;
 
 CREATE OR REPLACE PROCEDURE EXTERNALSYSTEM_PKG.GetList()
-  SELECT code FROM filestore.externalsystem;
+  SELECT code, password FROM filestore.externalsystem;
 
 -- The service's login (connection string "FileStore.ConnectionString") may only run the packages.
 CREATE USER IF NOT EXISTS 'filestore'@'127.0.0.1' IDENTIFIED BY 'filestore';

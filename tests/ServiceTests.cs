@@ -21,10 +21,10 @@ namespace FileStore.Tests
         /// <summary>
         /// Returns the answer in the body: the method's response or a soap:Fault.
         /// </summary>
-        private static XElement Call(string method, object body, string username = "test")
+        private static XElement Call(string method, object body, string username = "test", string password = "secret")
         {
             XElement header = new XElement(Soap + "Header", new XElement(Wsse + "Security",
-                new XElement(Wsse + "UsernameToken", new XElement(Wsse + "Username", username), new XElement(Wsse + "Password", "secret"))));
+                new XElement(Wsse + "UsernameToken", new XElement(Wsse + "Username", username), new XElement(Wsse + "Password", password))));
             XElement envelope = new XElement(Soap + "Envelope", username == null ? null : header,
                 new XElement(Soap + "Body", new XElement(Ns + method, body)));
             using (WebClient client = new WebClient())
@@ -113,6 +113,7 @@ namespace FileStore.Tests
         {
             Assert.Contains("Unknown external system.", Call("GetFileHeader", FileId(1), "unknown").Element("faultstring").Value);
             Assert.Equal(Soap + "Fault", Call("GetFileHeader", FileId(1), null).Name);
+            Assert.Equal(Soap + "Fault", Call("GetFileHeader", FileId(1), "test", "not the secret").Name);
         }
 
         [Fact]
@@ -121,6 +122,7 @@ namespace FileStore.Tests
             string filename = Guid.NewGuid() + ".txt";
             SaveFile(filename);
             Assert.Contains("\tSaveFile\t" + filename + "\ttext/plain\t2", System.IO.File.ReadAllText(ConfigurationManager.AppSettings["LogFile"]));
+
         }
     }
 }

@@ -25,8 +25,8 @@ namespace FileStore.WebService
                 throw new UnauthorizedAccessException("Unknown external system.");
             }
 
-            // Return the password as shared secret.
-            return token.Password;
+            // Return the system's password as shared secret.
+            return externalSystem.Password;
         }
     }
 
