@@ -3,6 +3,7 @@ using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Threading;
 using System.Xml.Linq;
 using FileStore.Base.BusinessLogic;
 using Xunit;
@@ -120,9 +121,16 @@ namespace FileStore.Tests
         public void CallIsLogged()
         {
             string filename = Guid.NewGuid() + ".txt";
-            SaveFile(filename);
+            int id = SaveFile(filename);
             Assert.Contains("\tSaveFile\t" + filename + "\ttext/plain\t2", System.IO.File.ReadAllText(ConfigurationManager.AppSettings["LogFile"]));
 
+            // Calls at the same moment each log and answer.
+            ServicePointManager.DefaultConnectionLimit = 300;
+            XElement[] answers = new XElement[300];
+            Thread[] threads = Enumerable.Range(0, 300).Select(i => new Thread(() => answers[i] = Call("GetFileHeader", FileId(id)))).ToArray();
+            Array.ForEach(threads, thread => thread.Start());
+            Array.ForEach(threads, thread => thread.Join());
+            Assert.All(answers, answer => Assert.Equal(Ns + "GetFileHeaderResponse", answer.Name));
         }
     }
 }

@@ -41,7 +41,7 @@ namespace FileStore.WebService
         public Status SaveFile([XmlElement(ElementName = "File")] File file, [XmlElement(ElementName = "FileId")] out int fileId)
         {
             // Save input to log.
-            WriteLog("SaveFile" + "\t" + file.FileHeader.Filename + "\t" + file.FileHeader.ContentType + "\t" + file.FileHeader.ContentLength);
+            WriteLog("SaveFile" + "\t" + file?.FileHeader?.Filename + "\t" + file?.FileHeader?.ContentType + "\t" + file?.FileHeader?.ContentLength);
             fileId = 0;
             Status status = new Status(Status.StatusCode.Ok);
             try
@@ -182,12 +182,18 @@ namespace FileStore.WebService
             string logFile = ConfigurationManager.AppSettings["LogFile"];
             if (!string.IsNullOrEmpty(logFile))
             {
-                using (StreamWriter sw = new StreamWriter(logFile, true, Encoding.Default))
+                // One request at a time: a second open of the file fails while another holds it.
+                lock (logLock)
                 {
-                    sw.WriteLine(DateTime.Now.ToString("s") + "\t" + message);
-                    sw.Close();
+                    using (StreamWriter sw = new StreamWriter(logFile, true, Encoding.Default))
+                    {
+                        sw.WriteLine(DateTime.Now.ToString("s") + "\t" + message);
+                        sw.Close();
+                    }
                 }
             }
         }
+
+        private static readonly object logLock = new object();
     }
 }
