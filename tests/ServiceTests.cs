@@ -125,9 +125,9 @@ namespace FileStore.Tests
             Assert.Contains("\tSaveFile\t" + filename + "\ttext/plain\t2", System.IO.File.ReadAllText(ConfigurationManager.AppSettings["LogFile"]));
 
             // Calls at the same moment each log and answer.
-            ServicePointManager.DefaultConnectionLimit = 300;
             XElement[] answers = new XElement[300];
-            Thread[] threads = Enumerable.Range(0, 300).Select(i => new Thread(() => answers[i] = Call("GetFileHeader", FileId(id)))).ToArray();
+            ServicePointManager.DefaultConnectionLimit = answers.Length;
+            Thread[] threads = Enumerable.Range(0, answers.Length).Select(i => new Thread(() => answers[i] = Call("GetFileHeader", FileId(id)))).ToArray();
             Array.ForEach(threads, thread => thread.Start());
             Array.ForEach(threads, thread => thread.Join());
             Assert.All(answers, answer => Assert.Equal(Ns + "GetFileHeaderResponse", answer.Name));
