@@ -39,7 +39,7 @@ namespace FileStore.Base.DataAccess
         /// <summary>
         /// Files are fetched one at a time by id; asking for a list always throws.
         /// </summary>
-        public override Framework.DataStore.IDataCommand CreateGetListDataCommand()
+        public override IDataCommand CreateGetListDataCommand()
         {
             throw new NotSupportedException("FileDAC.CreateGetListDataCommand");
         }
@@ -47,7 +47,7 @@ namespace FileStore.Base.DataAccess
         /// <summary>
         /// The database assigns EntityId and Timestamp and hands them back as output parameters.
         /// </summary>
-        public override Framework.DataStore.IDataCommand CreateInsertEntityDataCommand()
+        public override IDataCommand CreateInsertEntityDataCommand()
         {
             IDataCommand command = DataStore.Instance.CreateCommand(CommandType.StoredProcedure, "FILE_PKG.InsertEntity");
             command.Parameters.Add(DataType.Int32, ParameterDirection.Output, "EntityId");
@@ -64,7 +64,7 @@ namespace FileStore.Base.DataAccess
         /// Timestamp goes in for the concurrency check and comes back with the new stamp after a
         /// successful update.
         /// </summary>
-        public override Framework.DataStore.IDataCommand CreateUpdateEntityDataCommand()
+        public override IDataCommand CreateUpdateEntityDataCommand()
         {
             IDataCommand command = DataStore.Instance.CreateCommand(CommandType.StoredProcedure, "FILE_PKG.UpdateEntity");
             command.Parameters.Add(DataType.Int32, ParameterDirection.Input, "EntityId");
@@ -80,7 +80,7 @@ namespace FileStore.Base.DataAccess
         /// <summary>
         /// Timestamp is passed in and out, the same way as for update.
         /// </summary>
-        public override Framework.DataStore.IDataCommand CreateDeleteEntityDataCommand()
+        public override IDataCommand CreateDeleteEntityDataCommand()
         {
             IDataCommand command = DataStore.Instance.CreateCommand(CommandType.StoredProcedure, "FILE_PKG.DeleteEntity");
             command.Parameters.Add(DataType.Int32, ParameterDirection.Input, "EntityId");
@@ -148,7 +148,7 @@ namespace FileStore.Base.DataAccess
                 }
 
                 // The vote is cast even if nothing was found, since this read changes no data.
-                context.VoteCommit();    // VOTE COMMIT
+                context.VoteCommit();
             }
 
             return result;

@@ -143,14 +143,11 @@ namespace FileStore.Base.Model
         /// </summary>
         public virtual void LoadData(IDataRecord record, string prefix)
         {
-            /* Num bytes: 4; Numeric type: INT*/
-            int? idFieldValue = record.GetInt32(Utils.GetFullColumnName(prefix, "entity_id"));
             // Value throws if the column is null; entity_id and lastmodifiedat are expected to be
             // filled.
-            Id = idFieldValue.Value;
+            Id = record.GetInt32(Utils.GetFullColumnName(prefix, "entity_id")).Value;
 
-            DateTime? lastModifiedAtFieldValue = record.GetDateTime(Utils.GetFullColumnName(prefix, "lastmodifiedat"));
-            DataStoreStamp = new DataStoreStamp(lastModifiedAtFieldValue.Value);
+            DataStoreStamp = new DataStoreStamp(record.GetDateTime(Utils.GetFullColumnName(prefix, "lastmodifiedat")).Value);
 
             FileHeader.Filename = record.GetString(Utils.GetFullColumnName(prefix, "filename"));
             FileHeader.ContentType = record.GetString(Utils.GetFullColumnName(prefix, "contenttype"));
